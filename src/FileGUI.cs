@@ -71,13 +71,14 @@ public class FileGUI : MonoBehaviour
 		showext = filext.Replace ("*", " ");
 		showext = showext.Replace (",", " /");
 
-		// Each pattern is added in lower case and, on Windows, in upper case too, and each is
+		// Each pattern is added in lower case and, on Windows, in upper case too unless that is
+		// already listed (a bare "" would list everything twice), and each is
 		// passed to GetFiles on its own. For example, "*.obj,*.Png" gives "*.obj", "*.OBJ",
 		// "*.png" and "*.PNG" on Windows, but only "*.obj" and "*.png" elsewhere.
 		foreach (string extn in filext.Split(new char[] {','}))
 		{
 			extnList.Add(extn.ToLower());
-			if (FileIO.OS == FileIO.OStype.Windows)
+			if (FileIO.OS == FileIO.OStype.Windows && !extnList.Contains(extn.ToUpper()))
 			{
 				extnList.Add(extn.ToUpper());
 			}

@@ -14,6 +14,7 @@ public class FileIO :MonoBehaviour
 	public static String AppDataFolder = "";
 	public static String RootDir = "/";
 	public static int OS = 0; //0=windows;1=osx;2=mobile;3=web
+	public static class OStype { public const int Windows = 0, OSX = 1, Mobile = 2, Web = 3; }
 	
 	private static String projectlistfile = "CurrentProjects.log";
 	/// <summary>
@@ -724,14 +725,15 @@ public class FileIO :MonoBehaviour
 	
 	
 	/// <summary>
-	/// Flags reset for the next load even on failure. The user callback runs only on success and
-	/// receives LastLoaded.
+	/// Path, flags and callback reset for the next load even on failure. The user callback runs
+	/// only on success and receives LastLoaded.
 	/// </summary>
 	public static void Loaded(bool success)//Callback from Loader, resets vars
 	{
 		LSHisActive = false;
 		MakeCollider = false;
 		SaveToProject = false;
+		path = "";
 		
 		if(success)
 		{
@@ -740,6 +742,7 @@ public class FileIO :MonoBehaviour
 				_CurLoadCallBack(LastLoaded);
 			}		
 		}
+		isCallback = false;
 	}
 	
 	public static void CloseGUI()
