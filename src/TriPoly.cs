@@ -59,7 +59,7 @@ public class TriPoly {
 
 				// Axes are reordered by extent so the largest becomes x and the next y.
 				// Triangulation reads only x and y, so the flattest axis is dropped.
-				if(dx > dy && dx > dz)
+				if(dx >= dy && dx > dz)
 				{
 					axis1 = 0;
 					if(dy > dz)
