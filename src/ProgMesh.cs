@@ -624,6 +624,7 @@ public class ProgMesh {
 		PermuteVertices ();
 		Calculated = true;
 		VerticesTotal = sharedvertices.Length;
+		render_num = VerticesTotal;
 	}
 
 	/// <summary>
