@@ -14,7 +14,7 @@ public class FileIO :MonoBehaviour
 	public static String AppDataFolder = "";
 	public static String RootDir = "/";
 	public static int OS = 0; //0=windows;1=osx;2=mobile;3=web
-	public static class OStype { public const int Windows = 0, OSX = 1, Mobile = 2, Web = 3; }
+	public static class OStype { public const int Windows = 0; }
 	
 	private static String projectlistfile = "CurrentProjects.log";
 	/// <summary>
