@@ -757,6 +757,7 @@ public class FileIO :MonoBehaviour
 				path = "";
 				MakeCollider=false;
 				SaveToProject = false;
+				isCallback = false;
 			}
 			
 			LOCKMOUSE = false;

@@ -131,17 +131,21 @@ public class JobTests
 		string name = "Seven " + Id();
 		Assert.True(FileIO.ProjectSilentCreate(name, dir, false));
 		Host.Run();
-		FileIO.Load3d();
+		int calls = 0;
+		FileIO.LoadCallback count = delegate(GameObject[] g) { calls++; };
+		FileIO.Load3d(false, false, count);
 		Host.Run();
 		Assert.Equal(0, FileIO.GUIno);
 		Assert.True(Shown("Import 3D Object / Mesh"));
 		FileIO.CloseGUI();
 		Host.Run();
 
+		// Neither the cancelled browser's callback nor an ended import's is called again.
 		string obj = Path.Combine(dir, "t.obj");
 		File.WriteAllText(obj, "v 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n");
-		int calls = 0;
-		FileIO.Load3d(obj, false, false, delegate(GameObject[] g) { calls++; });
+		FileIO.Load3d(obj, false, false);
+		Host.Run();
+		FileIO.Load3d(obj, false, false, count);
 		Host.Run();
 		FileIO.Load3d(obj, false, false);
 		Host.Run();
