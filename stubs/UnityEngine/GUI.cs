@@ -77,19 +77,27 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// Records a control in screen coordinates, unless its group clips it away; returns
-		/// whether the queued click falls on it (only controls that take clicks ask).
+		/// Records a control in screen coordinates; null where its group clips it away.
 		/// </summary>
-		internal static bool Draw(string kind, Rect position, string text, bool takesClick, out Rect screen)
+		internal static Host.Control Draw(string kind, Rect position, string text)
 		{
 			Group g = groups[groups.Count - 1];
-			screen = new Rect(g.screen.x + position.x, g.screen.y + position.y, position.width, position.height);
+			Rect screen = new Rect(g.screen.x + position.x, g.screen.y + position.y, position.width, position.height);
 			if(screen.x >= g.clip.x + g.clip.width || screen.y >= g.clip.y + g.clip.height || screen.x + screen.width <= g.clip.x || screen.y + screen.height <= g.clip.y)
 			{
-				return false;
+				return null;
 			}
-			Host.Controls.Add(new Host.Control { kind = kind, rect = screen, text = text });
-			if(takesClick && click.HasValue && screen.Contains(click.Value) && g.clip.Contains(click.Value))
+			Host.Control c = new Host.Control { kind = kind, rect = screen, text = text };
+			Host.Controls.Add(c);
+			return c;
+		}
+
+		/// <summary>
+		/// Whether the queued click falls on a control drawn in the current group; it takes the click.
+		/// </summary>
+		internal static bool Clicked(Host.Control c)
+		{
+			if(c != null && click.HasValue && c.rect.Contains(click.Value) && groups[groups.Count - 1].clip.Contains(click.Value))
 			{
 				click = null;
 				return true;
@@ -104,8 +112,7 @@ namespace UnityEngine
 
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text)
 		{
-			Rect screen;
-			Draw("Window", clientRect, text, false, out screen);
+			Draw("Window", clientRect, text);
 			BeginGroup(clientRect);
 			func(id);
 			EndGroup();
@@ -121,20 +128,17 @@ namespace UnityEngine
 
 		public static void Box(Rect position, Texture2D image)
 		{
-			Rect screen;
-			Draw("Box", position, Name(image), false, out screen);
+			Draw("Box", position, Name(image));
 		}
 
 		public static void Box(Rect position, string text, string style)
 		{
-			Rect screen;
-			Draw("Box", position, text, false, out screen);
+			Draw("Box", position, text);
 		}
 
 		public static void Label(Rect position, string text)
 		{
-			Rect screen;
-			Draw("Label", position, text, false, out screen);
+			Draw("Label", position, text);
 		}
 
 		public static void Label(Rect position, string text, string style)
@@ -149,8 +153,7 @@ namespace UnityEngine
 
 		public static bool Button(Rect position, string text)
 		{
-			Rect screen;
-			return Draw("Button", position, text, true, out screen);
+			return Clicked(Draw("Button", position, text));
 		}
 
 		public static bool Button(Rect position, string text, string style)
@@ -168,12 +171,12 @@ namespace UnityEngine
 		/// </summary>
 		public static string TextField(Rect position, string text, int maxLength)
 		{
-			Rect screen;
-			if(Draw("TextField", position, text, true, out screen))
+			Host.Control c = Draw("TextField", position, text);
+			if(Clicked(c))
 			{
-				focus = screen;
+				focus = c.rect;
 			}
-			if(typed != null && focus.HasValue && focus.Value.Equals(screen))
+			if(c != null && typed != null && focus.HasValue && focus.Value.Equals(c.rect))
 			{
 				text = text + typed;
 				typed = null;
@@ -181,7 +184,7 @@ namespace UnityEngine
 				{
 					text = text.Substring(0, maxLength);
 				}
-				Host.Controls[Host.Controls.Count - 1].text = text;
+				c.text = text;
 			}
 			return text;
 		}
@@ -191,12 +194,12 @@ namespace UnityEngine
 		/// </summary>
 		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
 		{
-			Rect screen;
 			Vector2? at = click;
-			if(Draw("Slider", position, "" + value, true, out screen))
+			Host.Control c = Draw("Slider", position, "" + value);
+			if(Clicked(c))
 			{
-				value = leftValue + (at.Value.x - screen.x) / screen.width * (rightValue - leftValue);
-				Host.Controls[Host.Controls.Count - 1].text = "" + value;
+				value = leftValue + (at.Value.x - c.rect.x) / c.rect.width * (rightValue - leftValue);
+				c.text = "" + value;
 			}
 			return value;
 		}
@@ -236,8 +239,7 @@ namespace UnityEngine
 			GUI.Group g = GUI.groups[GUI.groups.Count - 1];
 			Rect position = new Rect(0, g.row, g.screen.width, RowHeight);
 			g.row += RowHeight;
-			Rect screen;
-			return GUI.Draw("Button", position, content.text, true, out screen);
+			return GUI.Clicked(GUI.Draw("Button", position, content.text));
 		}
 	}
 }
