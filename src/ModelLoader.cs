@@ -13,7 +13,8 @@ public abstract class ModelLoader : MonoBehaviour
 	public bool MakeCollider;
 	public bool SaveToProject;
 
-	// The folder of the model file, where its material and texture files are looked for.
+	// The folder of the model file, where its material and texture files are looked for; an http
+	// one keeps its last "/", as ResolvePath joins it to a file name as it is.
 	protected string basepath;
 	protected List<GameObject> loaded = new List<GameObject>();
 	protected List<Texture2D> textures = new List<Texture2D>();
@@ -28,7 +29,7 @@ public abstract class ModelLoader : MonoBehaviour
 		}
 		else
 		{
-			basepath = objPath.Substring(0,objPath.LastIndexOf("/"));
+			basepath = objPath.Substring(0,objPath.LastIndexOf("/")+1);
 		}
 		StartCoroutine(Load(url));
 	}
@@ -159,7 +160,7 @@ public abstract class ModelLoader : MonoBehaviour
 			return;
 		}
 		Texture2D tex = www.texture;
-		tex.name = Path.GetFileNameWithoutExtension(file);
+		tex.name = Path.GetFileNameWithoutExtension(file.Replace("\\","/"));
 		mat.mainTexture = tex;
 		textures.Add(tex);
 	}

@@ -1,4 +1,7 @@
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -27,8 +30,10 @@ public class ImportTests
 	public void ObjImportBuildsGroupsWithMaterialsAndColliders()
 	{
 		string dir = Setup.Temp();
-		File.WriteAllBytes(Path.Combine(dir, "tex.png"), new Texture2D(2, 2).EncodeToPNG());
-		File.WriteAllText(Path.Combine(dir, "m.mtl"), "newmtl red\nKd 1 0 0\nmap_Kd tex.png\n");
+		Directory.CreateDirectory(Path.Combine(dir, "textures"));
+		File.WriteAllBytes(Path.Combine(dir, "textures", "tex.png"), new Texture2D(2, 2).EncodeToPNG());
+		// A material file from Windows: the texture is still named after its file.
+		File.WriteAllText(Path.Combine(dir, "m.mtl"), "newmtl red\nKd 1 0 0\nmap_Kd textures\\tex.png\n");
 		File.WriteAllText(Path.Combine(dir, "m.obj"), "mtllib m.mtl\nv 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nv 0 0 1\nvt 0 0\nvt 1 1\n"
 			+ "g quad\nusemtl red\nf 1/1 2/1 3/2 4/2\ng tri\nf 1 2 5\n");
 		FileIO.Load3d(Path.Combine(dir, "m.obj"), true, false, Got);
@@ -45,6 +50,35 @@ public class ImportTests
 		Assert.Same(MeshOf(got[1]), got[1].GetComponent<MeshCollider>().sharedMesh);
 		Assert.Equal("m", got[0].transform.parent.gameObject.name);
 		CleanUp("m");
+	}
+
+	[Fact]
+	public void ObjImportOverHttpFetchesItsMaterialFileBesideIt()
+	{
+		string dir = Setup.Temp();
+		File.WriteAllText(Path.Combine(dir, "h.obj"), "mtllib h.mtl\nusemtl blue\nv 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n");
+		File.WriteAllText(Path.Combine(dir, "h.mtl"), "newmtl blue\nKd 0 0 1\n");
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		string url = "http://localhost:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+		probe.Stop();
+		HttpListener server = new HttpListener();
+		server.Prefixes.Add(url);
+		server.Start();
+		// Serves the folder's files until it is stopped.
+		Task.Run(() =>
+		{
+			while(true)
+			{
+				HttpListenerContext c = server.GetContext();
+				c.Response.Close(File.ReadAllBytes(dir + c.Request.Url.AbsolutePath), false);
+			}
+		});
+		FileIO.Load3d(url + "h.obj", false, false, Got);
+		Host.Run();
+		server.Stop();
+		Assert.Equal(new Color(0, 0, 1), got[0].GetComponent<MeshRenderer>().material.color);
+		CleanUp("h");
 	}
 
 	[Fact]
