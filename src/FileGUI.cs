@@ -71,14 +71,13 @@ public class FileGUI : MonoBehaviour
 		showext = filext.Replace ("*", " ");
 		showext = showext.Replace (",", " /");
 
-		// Each pattern is added in lower case and, on Windows, in upper case too unless that is
-		// already listed (a bare "" would list everything twice), and each is
-		// passed to GetFiles on its own. For example, "*.obj,*.Png" gives "*.obj", "*.OBJ",
-		// "*.png" and "*.PNG" on Windows, but only "*.obj" and "*.png" elsewhere.
+		// Each pattern is added in lower case and in upper case too unless that is already
+		// listed (a bare "" would list everything twice), and each is passed to GetFiles on its
+		// own. For example, "*.obj,*.Png" gives "*.obj", "*.OBJ", "*.png" and "*.PNG".
 		foreach (string extn in filext.Split(new char[] {','}))
 		{
 			extnList.Add(extn.ToLower());
-			if (FileIO.OS == FileIO.OStype.Windows && !extnList.Contains(extn.ToUpper()))
+			if (!extnList.Contains(extn.ToUpper()))
 			{
 				extnList.Add(extn.ToUpper());
 			}
@@ -185,6 +184,13 @@ public class FileGUI : MonoBehaviour
         scrollPosition = GUILayout.BeginScrollView(scrollPosition);
 		
 		if (!drivelevel) {
+			// A folder that can't be listed, as one without read permission, sends the browser
+			// back to its parent.
+			try {
+				FileIO.dI.GetDirectories();
+			} catch {
+				FileIO.dI = FileIO.dI.Parent;
+			}
 			foreach (DirectoryInfo DI in FileIO.dI.GetDirectories())
 			{
 				// A folder holding the project data file gets the project icon, but here it still
@@ -202,6 +208,7 @@ public class FileGUI : MonoBehaviour
 				}
 			}
 			
+			HashSet<string> listed = new HashSet<string>();
 			foreach (string CurrentFileType in extnList)
 			{
 				// The icon is set once for each pattern, so all files found by that pattern share
@@ -209,11 +216,15 @@ public class FileGUI : MonoBehaviour
 				GetIcon (CurrentFileType);
 				foreach (FileInfo fI in FileIO.dI.GetFiles(CurrentFileType))
 				{
-					if (GUILayout.Button(new GUIContent(fI.Name,Icon),"BrowserItem"))
+					// Where names match whatever their case, a file found by both cases of its
+					// pattern is listed once.
+					if (listed.Add(fI.FullName) && GUILayout.Button(new GUIContent(fI.Name,Icon),"BrowserItem"))
 					{
 						// The chosen path goes back to Display, which stores it in FileIO.path. On
 						// the next frame File.Exists passes, and the file is loaded and the dialog
 						// closed.
+						GUILayout.EndScrollView();
+						GUILayout.EndArea();
 						return fI.FullName;
 					}
 				}
@@ -265,6 +276,8 @@ public class FileGUI : MonoBehaviour
 			{
 				if (GUILayout.Button(new GUIContent(P.name,Icn_File_Project),"BrowserItem"))
 				{
+					GUILayout.EndScrollView();
+					GUILayout.EndArea();
 					return P.projectfolder + sep + FileIO.projectdatafile;
 				}
 			}
@@ -332,6 +345,13 @@ public class FileGUI : MonoBehaviour
 		GUILayout.BeginArea(new Rect(60, 127, DialogueWidth - 100, DialogueHeight - 239));
 		scrollPosition = GUILayout.BeginScrollView(scrollPosition);
 		if (!drivelevel) {
+			// A folder that can't be listed, as one without read permission, sends the browser
+			// back to its parent.
+			try {
+				FileIO.dI.GetDirectories();
+			} catch {
+				FileIO.dI = FileIO.dI.Parent;
+			}
 			foreach (DirectoryInfo DI in FileIO.dI.GetDirectories())
 			{
 				if (File.Exists(DI.FullName + sep + FileIO.projectdatafile)) {
@@ -450,6 +470,13 @@ public class FileGUI : MonoBehaviour
         scrollPosition = GUILayout.BeginScrollView(scrollPosition);
 		
 		if (!drivelevel) {
+			// A folder that can't be listed, as one without read permission, sends the browser
+			// back to its parent.
+			try {
+				FileIO.dI.GetDirectories();
+			} catch {
+				FileIO.dI = FileIO.dI.Parent;
+			}
 			foreach (DirectoryInfo DI in FileIO.dI.GetDirectories())
 			{
 				if (File.Exists(DI.FullName + sep + FileIO.projectdatafile)) {
@@ -457,6 +484,8 @@ public class FileGUI : MonoBehaviour
 					{
 						// Picking a project folder returns the path of its data file, not the
 						// folder itself.
+						GUILayout.EndScrollView();
+						GUILayout.EndArea();
 						return DI.FullName + sep + FileIO.projectdatafile;
 					}
 				} else {

@@ -14,7 +14,6 @@ public class FileIO :MonoBehaviour
 	public static String AppDataFolder = "";
 	public static String RootDir = "/";
 	public static int OS = 0; //0=windows;1=osx;2=mobile;3=web
-	public static class OStype { public const int Windows = 0; }
 	
 	private static String projectlistfile = "CurrentProjects.log";
 	/// <summary>
@@ -244,7 +243,7 @@ public class FileIO :MonoBehaviour
 				using(StreamWriter sw = new StreamWriter(path +Path.DirectorySeparatorChar +projectdatafile))
 				{
 					sw.WriteLine("<UnityProject>");
-					sw.WriteLine("<Project_Name>"+name+"</Project_Name>");
+					sw.WriteLine("<Project_Name>"+System.Security.SecurityElement.Escape(name)+"</Project_Name>");
 					// The date is written in the current culture's format.
 					sw.WriteLine("<Project_Created>"+System.DateTime.Now+"</Project_Created>");
 					sw.WriteLine("</UnityProject>");
@@ -327,7 +326,8 @@ public class FileIO :MonoBehaviour
 	
 	/// <summary>
 	/// A listed project matches only on the exact name and the exact folder string built as in
-	/// ProjectSilentCreate. Otherwise the project is created.
+	/// ProjectSilentCreate. A folder of that string holding a data file is loaded too. Otherwise
+	/// the project is created.
 	/// </summary>
 	public static bool ProjectSilentLoad(string name, string path)
 	{
@@ -359,7 +359,7 @@ public class FileIO :MonoBehaviour
 				}
 			}
 			
-			if(localcheck)
+			if(localcheck || File.Exists(path +sep + n + projectfolderamend +sep +projectdatafile))
 			{
 				FileIO.path = path +sep + n + projectfolderamend +sep +projectdatafile;
 				LoadHandle();
@@ -766,7 +766,7 @@ public class FileIO :MonoBehaviour
 	
 	
 	/// <summary>
-	/// For web or an http base the result is plain concatenation. Otherwise it tries base+file,
+	/// For web or an http(s) base the result is plain concatenation. Otherwise it tries base+file,
 	/// base+separator+file, file alone, then shorter prefixes of base joined to tails of file. An
 	/// empty result means nothing was found.
 	/// </summary>
@@ -774,7 +774,7 @@ public class FileIO :MonoBehaviour
 	{
 		string loadpath = "";
 		
-		if(OS==3 || basepath.Contains("http://"))
+		if(OS==3 || basepath.Contains("http://") || basepath.Contains("https://"))
 		{	
 			loadpath = basepath + filepath;			
 		}

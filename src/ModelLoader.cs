@@ -13,7 +13,7 @@ public abstract class ModelLoader : MonoBehaviour
 	public bool MakeCollider;
 	public bool SaveToProject;
 
-	// The folder of the model file, where its material and texture files are looked for; an http
+	// The folder of the model file, where its material and texture files are looked for; an http(s)
 	// one keeps its last "/", as ResolvePath joins it to a file name as it is.
 	protected string basepath;
 	protected List<GameObject> loaded = new List<GameObject>();
@@ -22,7 +22,7 @@ public abstract class ModelLoader : MonoBehaviour
 	protected void Start()
 	{
 		string url = objPath;
-		if(!objPath.Contains("http://"))
+		if(!objPath.Contains("http://") && !objPath.Contains("https://"))
 		{
 			basepath = Path.GetDirectoryName(objPath);
 			url = "file://"+objPath;
@@ -103,7 +103,6 @@ public abstract class ModelLoader : MonoBehaviour
 					hasUv = hasUv || c.UvIndex>=0;
 				}
 			}
-			// A TriPoly keeps the indices of its earlier calls, so each face gets a new one.
 			int[] t = new TriPoly().Patch(points);
 			if(t[0]!=-1)
 			{

@@ -9,7 +9,7 @@ public class MeshOp : MonoBehaviour {
 		{
 			for(int i=0; i<gs.Length; i++)
 			{	
-				if(gs[i].GetComponent<MeshFilter>().mesh!=null)
+				if(gs[i].GetComponent<MeshFilter>()!=null && gs[i].GetComponent<MeshFilter>().mesh!=null)
 				{
 					ProgMesh PM;
 					Mesh mesh = gs[i].GetComponent<MeshFilter>().mesh;

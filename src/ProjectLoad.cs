@@ -20,7 +20,7 @@ public class ProjectLoad : MonoBehaviour {
 		// An empty path reports a failed, non-project load and removes this component.
 		if(PrjPath!="")
 		{
-			if(!PrjPath.Contains("http://"))
+			if(!PrjPath.Contains("http://") && !PrjPath.Contains("https://"))
 			{
 				basepath = System.IO.Path.GetDirectoryName(PrjPath);
 				PrjPath = "file://"+PrjPath;
@@ -48,7 +48,14 @@ public class ProjectLoad : MonoBehaviour {
 		else{
 			ReadProjectData(loader.text);
 		}
-		// These steps run after either branch; on a failed load ProjectName is still null here.
+		// A missing or unreadable file leaves ProjectName null, and fails as an empty path does.
+		if(ProjectName==null)
+		{
+			FileIO.isProject = false;
+			FileIO.Loaded(false);
+			Destroy(this);
+			yield break;
+		}
 		FileIO.isProject = true;
 		FileIO.CurProjectFolder = basepath;
 		FileIO.CurProjectName = ProjectName;
@@ -61,8 +68,16 @@ public class ProjectLoad : MonoBehaviour {
 	void ReadProjectData(string prjdata)
 	{
 		xdoc = new XmlDocument();
-		xdoc.LoadXml(prjdata);
+		try
+		{
+			xdoc.LoadXml(prjdata);
+		}
+		catch(XmlException)
+		{
+			Debug.Log("Project data could not be read");
+			return;
+		}
 		XmlElement Prj_parent = xdoc.GetElementsByTagName("UnityProject")[0] as XmlElement;
-		ProjectName = Prj_parent["Project_Name"].InnerXml;
+		ProjectName = Prj_parent["Project_Name"].InnerText;
 	}
 }

@@ -14,6 +14,9 @@ public class TriPoly {
 	public int[] Patch(Vector3[] Points)
 	{
 		mInputPoints = Points;
+		// Each call starts afresh; fewer than three points give the single entry -1.
+		mIndices.Clear();
+		Indices = new int[] {-1};
 		Main ();
 		return Indices;
 	}

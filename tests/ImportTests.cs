@@ -50,6 +50,12 @@ public class ImportTests
 		Assert.Same(MeshOf(got[1]), got[1].GetComponent<MeshCollider>().sharedMesh);
 		Assert.Equal("m", got[0].transform.parent.gameObject.name);
 		CleanUp("m");
+
+		// One TriPoly starts afresh on each polygon.
+		TriPoly tp = new TriPoly();
+		tp.Patch(new Vector3[] { Vector3.zero, new Vector3(1, 0, 0), new Vector3(1, 1, 0), new Vector3(0, 1, 0) });
+		Assert.Equal(3, tp.Patch(new Vector3[] { Vector3.zero, new Vector3(1, 0, 0), new Vector3(0, 1, 0) }).Length);
+		Assert.Equal(new int[] { -1 }, tp.Patch(new Vector3[] { Vector3.zero, new Vector3(1, 0, 0) }));
 	}
 
 	[Fact]

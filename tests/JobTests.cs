@@ -82,16 +82,16 @@ public class JobTests
 		Type("Taken");
 		Setup.ClickOn("Create");
 		Assert.True(Shown("Folder with this project name already exists!"));
-		Type(" Game");
+		Type(" & Game");
 		Setup.ClickOn("Create");
 
-		string folder = Path.Combine(dir, "taken_game_(XProject)");
+		string folder = Path.Combine(dir, "taken_&_game_(XProject)");
 		Assert.True(File.Exists(Path.Combine(folder, "ProjectData.xml")));
-		Assert.Equal("Taken Game", FileIO.CurProjectName);
+		Assert.Equal("Taken & Game", FileIO.CurProjectName);
 		Assert.Equal(folder, FileIO.CurProjectFolder);
-		Assert.Equal("Project:Taken Game", FileIO.ProjectGO.name);
-		Assert.Contains(FileIO.currentprojects, p => p.name == "Taken Game" && p.projectfolder == folder);
-		Assert.Contains("Taken Game::" + folder, File.ReadAllLines(Path.Combine(FileIO.AppDataFolder, "CurrentProjects.log")));
+		Assert.Equal("Project:Taken & Game", FileIO.ProjectGO.name);
+		Assert.Contains(FileIO.currentprojects, p => p.name == "Taken & Game" && p.projectfolder == folder);
+		Assert.Contains("Taken & Game::" + folder, File.ReadAllLines(Path.Combine(FileIO.AppDataFolder, "CurrentProjects.log")));
 		Assert.True(NoWindow());
 		End();
 	}
@@ -176,6 +176,21 @@ public class JobTests
 		Assert.True(FileIO.ProjectSilentLoad(name, dir));
 		Host.Run();
 		Assert.Equal(first, FileIO.CurProjectFolder);
+		// Unlisted but on disk: loaded.
+		string four = Path.Combine(dir, "four_(XProject)");
+		Directory.CreateDirectory(four);
+		File.WriteAllText(Path.Combine(four, "ProjectData.xml"), "<UnityProject><Project_Name>Four</Project_Name></UnityProject>");
+		Assert.True(FileIO.ProjectSilentLoad("Four", dir));
+		Host.Run();
+		Assert.Equal(four, FileIO.CurProjectFolder);
+		// A missing or unreadable data file fails, and the next load still runs.
+		FileIO.Load3d(Path.Combine(dir, "none", "ProjectData.xml"));
+		Host.Run();
+		Assert.False(FileIO.isProject);
+		File.WriteAllText(Path.Combine(four, "ProjectData.xml"), "<UnityProject><Project_Name>A & B</Project_Name></UnityProject>");
+		FileIO.Load3d(Path.Combine(four, "ProjectData.xml"));
+		Host.Run();
+		Assert.False(FileIO.isProject);
 		Assert.True(FileIO.ProjectSilentLoad("Three", dir));
 		Host.Run();
 		Assert.Equal("Three", FileIO.CurProjectName);
@@ -198,12 +213,25 @@ public class JobTests
 		File.WriteAllText(Path.Combine(sub, "m.obj"), "v 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n");
 		File.WriteAllText(Path.Combine(dir, "d.dae"), "");
 		File.WriteAllText(Path.Combine(dir, "n.txt"), "");
+		File.WriteAllText(Path.Combine(dir, "U.OBJ"), "");
+		// Upper-case names are listed on other systems than Windows too.
+		FileIO.OS = 1;
 		GameObject[] got = null;
 		FileIO.Load3d(false, false, delegate(GameObject[] g) { got = g; });
 		FileIO.dI = new DirectoryInfo(dir);
 		Host.Run();
-		Assert.True(Shown("sub") && Shown("d.dae") && !Shown("n.txt"));
+		Assert.True(Shown("sub") && Shown("d.dae") && Shown("U.OBJ") && !Shown("n.txt"));
+		FileIO.OS = 0;
 		Setup.ClickOn("sub");
+		Assert.True(Shown("m.obj") && Shown("Path: " + sub));
+		// A folder that can no longer be listed sends the browser back up.
+		Directory.CreateDirectory(Path.Combine(sub, "gone"));
+		Host.Run();
+		Host.Control gone = Host.Controls.Find(c => c.text == "gone");
+		Host.Click(gone.rect.x + 1, gone.rect.y + 1);
+		Host.Step();
+		Directory.Delete(Path.Combine(sub, "gone"));
+		Host.Run();
 		Assert.True(Shown("m.obj") && Shown("Path: " + sub));
 		Setup.ClickOn("FILEIO_folder_ps_img");
 		Assert.True(Shown("d.dae"));
@@ -232,7 +260,11 @@ public class JobTests
 		Assert.True(cm.triangles.Length < big.GetComponent<MeshFilter>().mesh.triangles.Length);
 		Assert.Equal("_CM_big", cm.name);
 		Assert.Same(small.GetComponent<MeshFilter>().mesh, small.GetComponent<MeshCollider>().sharedMesh);
-		End(big.transform.parent.gameObject);
+		// A transform-only object is passed over.
+		GameObject empty = new GameObject("empty");
+		MeshOp.AddReducedMeshColliders(new GameObject[] { empty }, "progmesh");
+		Assert.Null(empty.GetComponent<MeshCollider>());
+		End(big.transform.parent.gameObject, empty);
 	}
 
 	[Fact]
@@ -271,6 +303,7 @@ public class JobTests
 		Assert.Equal("file://" + m, FileIO.ResolvePath("old\\a\\m.obj", Path.Combine(dir, "b"), true));
 		Assert.Equal("", FileIO.ResolvePath("none.obj", dir, false));
 		Assert.Equal("http://h/m.obj", FileIO.ResolvePath("m.obj", "http://h/", false));
+		Assert.Equal("https://h/m.obj", FileIO.ResolvePath("m.obj", "https://h/", false));
 	}
 
 	[Fact]
