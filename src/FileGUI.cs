@@ -97,6 +97,15 @@ public class FileGUI : MonoBehaviour
         // The 10 pixel inset on each side is why the inner width and height are reduced by 20.
         GUILayout.BeginArea(new Rect(10, 10, DialogueWidth-20, DialogueHeight-20));
 
+		// In the modes that list FileIO.dI, a folder that can't be listed, as one without read
+		// permission, sends the browser back to its parent.
+		if (FileIO.GUIno != 1 && !drivelevel) {
+			try {
+				FileIO.dI.GetDirectories();
+			} catch {
+				FileIO.dI = FileIO.dI.Parent;
+			}
+		}
 		switch (FileIO.GUIno) {
 		case 0: //Open file browser
 			// An empty path means nothing has been chosen yet. The selectors return "" on every
@@ -184,13 +193,6 @@ public class FileGUI : MonoBehaviour
         scrollPosition = GUILayout.BeginScrollView(scrollPosition);
 		
 		if (!drivelevel) {
-			// A folder that can't be listed, as one without read permission, sends the browser
-			// back to its parent.
-			try {
-				FileIO.dI.GetDirectories();
-			} catch {
-				FileIO.dI = FileIO.dI.Parent;
-			}
 			foreach (DirectoryInfo DI in FileIO.dI.GetDirectories())
 			{
 				// A folder holding the project data file gets the project icon, but here it still
@@ -345,13 +347,6 @@ public class FileGUI : MonoBehaviour
 		GUILayout.BeginArea(new Rect(60, 127, DialogueWidth - 100, DialogueHeight - 239));
 		scrollPosition = GUILayout.BeginScrollView(scrollPosition);
 		if (!drivelevel) {
-			// A folder that can't be listed, as one without read permission, sends the browser
-			// back to its parent.
-			try {
-				FileIO.dI.GetDirectories();
-			} catch {
-				FileIO.dI = FileIO.dI.Parent;
-			}
 			foreach (DirectoryInfo DI in FileIO.dI.GetDirectories())
 			{
 				if (File.Exists(DI.FullName + sep + FileIO.projectdatafile)) {
@@ -470,13 +465,6 @@ public class FileGUI : MonoBehaviour
         scrollPosition = GUILayout.BeginScrollView(scrollPosition);
 		
 		if (!drivelevel) {
-			// A folder that can't be listed, as one without read permission, sends the browser
-			// back to its parent.
-			try {
-				FileIO.dI.GetDirectories();
-			} catch {
-				FileIO.dI = FileIO.dI.Parent;
-			}
 			foreach (DirectoryInfo DI in FileIO.dI.GetDirectories())
 			{
 				if (File.Exists(DI.FullName + sep + FileIO.projectdatafile)) {
