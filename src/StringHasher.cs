@@ -3,16 +3,16 @@ sealed class StringHasher
     internal static uint ComputeStringHash(string s)
     {
         // Null hashes to 0; an empty string returns the offset basis.
-        uint num = 0U;
+        uint hash = 0U;
         if (s != null)
         {
-            num = 2166136261U;
-            for (int i = 0; i < s.Length; i = i + 1)
+            hash = 2166136261U;
+            for (int i = 0; i < s.Length; i++)
             {
                 // FNV-1a: xor each UTF-16 unit, then multiply by the prime, wrapping in 32 bits.
-                num = ((uint)s[i] ^ num) * 16777619U;
+                hash = (s[i] ^ hash) * 16777619U;
             }
         }
-        return num;
+        return hash;
     }
 }
