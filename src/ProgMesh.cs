@@ -539,33 +539,32 @@ public class ProgMesh {
 		origvertices = mesh.vertices;
 		orignormals = mesh.normals;
 		origtriangles = mesh.triangles;
-		int i, j, k,l,m;
+		int i, j, l;
 		int foundindex = -1;
 		Triangle t;
-		int t1vcount ,trianglevetcount ,trianglecount ;
+		int vertexcount ,trianglevetcount ;
 		Vertex v;
 		 
-        Vector3 norm, vc;
+        Vector3 position, normal;
         int triindex;
 		int[] tris = mesh.triangles;
         
         List<Vector3> sharedv = new List<Vector3>();
         List<Vector3> sharedn = new List<Vector3>();
 
-		// Welds corners whose positions are exactly equal and keeps the first normal seen; norm
-		// holds the position and vc the normal. The cost grows with the square of the corner
-		// count.
+		// Welds corners whose positions are exactly equal and keeps the first normal seen. The
+		// cost grows with the square of the corner count.
 		for(i = 0; i < tris.Length; i++)
 		{
 			triindex = tris[i];
-			norm = origvertices[triindex];
-			vc = orignormals[triindex];
+			position = origvertices[triindex];
+			normal = orignormals[triindex];
 			l = sharedv.Count;
 			foundindex = -1;
 
 			for(j = 0 ; j < l ; j++)
 			{
-				if(sharedv[j] == norm)
+				if(sharedv[j] == position)
 				{
 					foundindex = j;
 					break;
@@ -579,19 +578,19 @@ public class ProgMesh {
 			}
 
 			tris[i] = l;
-			sharedv.Add(norm);
-			sharedn.Add(vc);
+			sharedv.Add(position);
+			sharedn.Add(normal);
 		}
 		sharedtriangles = tris;
 		sharedvertices = sharedv.ToArray();
 		sharednormals = sharedn.ToArray();
-		t1vcount = sharedvertices.Length;
+		vertexcount = sharedvertices.Length;
 		trianglevetcount = sharedtriangles.Length;
 		vertices = null;
 		map = new int[sharedvertices.Length];
 		order = new int[sharedvertices.Length];
 		vertices = new List<Vertex>();
-		for(i=0;i<t1vcount;i++)
+		for(i=0;i<vertexcount;i++)
 		{
 			v = new Vertex(sharedvertices[i],i);
 			vertices.Add (v);
@@ -611,8 +610,8 @@ public class ProgMesh {
 			// Vertices are ranked in removal order: the first removed gets the highest rank
 			// (Count-1) and the last gets 0. map is indexed by rank and holds the collapse
 			// target's id, which is turned into its rank below.
-			order[mn.id] = (int)vertices.Count-1;
-			map[(int)vertices.Count-1] =  mn.collapse != null ? mn.collapse.id : -1;
+			order[mn.id] = vertices.Count-1;
+			map[vertices.Count-1] =  mn.collapse != null ? mn.collapse.id : -1;
 			Collapse(mn,mn.collapse);
 		}
 		// A target outlives its source, so its rank is lower; -1 (no target) becomes 0. With 4
