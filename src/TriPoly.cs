@@ -121,7 +121,7 @@ public class TriPoly {
 					Indices = new int[mIndices.Count];
 					for(int i = 0 ; i < mIndices.Count ; i++)
 					{
-						Indices[i] = (int) mIndices[i];
+						Indices[i] = mIndices[i];
 					}
 				}
 				else
