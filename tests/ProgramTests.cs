@@ -5,8 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The jobs of shared/PLAN.md whose code is the first commit's, through the program's own flow.
-public class JobTests
+// Each part of the program, run through its own flow.
+public class ProgramTests
 {
 	static string Id()
 	{
